@@ -1,5 +1,4 @@
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Workflow;
 using Microsoft.SharePoint.WebControls;
 using System.Web.UI.WebControls;
 

@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using System.Xml.Serialization;
 using System.Web.Hosting;
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebPartPages;
 
 namespace ExpertNewsRotator2.ExpertNewsRotator2
