@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="Example.NewForm" %>
+<%@ Page Language="C#" Inherits="Example.NewForm" ValidateRequest="false" %>
 <!DOCTYPE html>
 <html>
 <head><title>New Item</title></head>

@@ -162,6 +162,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                     if (n == 0)
                         return input.Substring(0, i);
                 }
+                return input;
             }
             catch (System.Exception) { }
             return string.Empty;
