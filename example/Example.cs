@@ -166,6 +166,7 @@ namespace Example
         {
             base.OnInit(e);
             list = SPContext.Current.Web.Lists[Request.QueryString["List"]];
+            SPContext.Current.List = list;
             string name = Request.QueryString["Field"];
             field = string.IsNullOrEmpty(name) ? null : list.Fields.GetField(name);
             NewColumn.Visible = field == null;

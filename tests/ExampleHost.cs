@@ -32,10 +32,6 @@ public sealed class ExampleHost : IDisposable
         listener.Stop();
         ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(root, "example", "run")) { UseShellExecute = false };
         start.EnvironmentVariables["PORT"] = Url.Substring(Url.LastIndexOf(':') + 1);
-        foreach (string name in start.EnvironmentVariables.Keys.Cast<string>().Where(n => n.StartsWith("MSBuild", StringComparison.OrdinalIgnoreCase)).ToList())
-        {
-            start.EnvironmentVariables.Remove(name);
-        }
         run = Process.Start(start);
         for (DateTime end = DateTime.Now.AddMinutes(3); ; Thread.Sleep(500))
         {
