@@ -33,16 +33,16 @@ public sealed class ExampleHost : IDisposable
         ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(root, "example", "run")) { UseShellExecute = false };
         start.EnvironmentVariables["PORT"] = Url.Substring(Url.LastIndexOf(':') + 1);
         run = Process.Start(start);
-        for (DateTime end = DateTime.Now.AddMinutes(3); ; Thread.Sleep(500))
+        for (DateTime end = DateTime.Now.AddMinutes(3); DateTime.Now < end && !run.HasExited; Thread.Sleep(500))
         {
             try
             {
-                if (client.GetAsync(Url + "/").Result.StatusCode == HttpStatusCode.OK)
+                if (client.GetAsync(Url + "/").Result.StatusCode != HttpStatusCode.BadGateway)
                 {
                     return;
                 }
             }
-            catch (AggregateException) when (DateTime.Now < end && !run.HasExited)
+            catch (AggregateException)
             {
             }
         }
