@@ -32,6 +32,7 @@ namespace Example
             web.Lists.Add("Shared Documents", "", SPListTemplateType.DocumentLibrary);
             web.Lists.Add("Site Pictures", "", SPListTemplateType.PictureLibrary);
             AddNewsList(web.Webs.Add("team"), "Team News");
+            web.Webs.Add("archive");
         }
 
         private static void AddNewsList(SPWeb web, string title)

@@ -34,11 +34,11 @@ namespace ExpertNewsRotator2
             {
             string imgUrl;
 
-            SPSite site = new SPSite(SPContext.Current.Web.Url);
-            SPWeb web = site.OpenWeb();
-            SPUserToken systemToke = site.SystemAccount.UserToken;
+            SPUserToken userToken = SPContext.Current.Site.UserToken;
             DiableAttachments();
-            using (SPSite oSite = new SPSite(web.Url, systemToke))
+            using (SPSite site = new SPSite(SPContext.Current.Web.Url))
+            using (SPWeb web = site.OpenWeb())
+            using (SPSite oSite = new SPSite(web.Url, userToken))
                 {
                 using (SPWeb oWebsite = oSite.OpenWeb()) {
                     oWebsite.AllowUnsafeUpdates = true;
@@ -152,7 +152,7 @@ namespace ExpertNewsRotator2
             oGraphic.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
             oGraphic.DrawImage(originialImage, new Rectangle(0, 0, oWidth, oHeight), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
             MemoryStream m = new System.IO.MemoryStream();
-            oBitmap.Save(m, ImageFormat.Jpeg);
+            oBitmap.Save(m, image.RawFormat);
             image.Dispose();
             originialImage.Dispose();
             oBitmap.Dispose();
@@ -182,8 +182,9 @@ namespace ExpertNewsRotator2
                     this.ItemFieldValue = this.Value;
                     }
                 }
-            catch (Exception)
+            catch (Exception ex)
                 {
+                throw new SPException("The picture could not be uploaded: " + ex.Message, ex);
                 }
 
             }
@@ -206,7 +207,7 @@ namespace ExpertNewsRotator2
             else
                 {
                 int slashIndex = fullPath.LastIndexOf("/");
-                return fullPath.Remove(slashIndex);
+                return fullPath.Remove(slashIndex + 1);
                 }
             }
 

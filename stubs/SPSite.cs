@@ -43,6 +43,11 @@ namespace Microsoft.SharePoint
             get { return web.RootWeb.Url; }
         }
 
+        public SPUserToken UserToken
+        {
+            get { return new SPUserToken(); }
+        }
+
         /// <summary>Opens the web that answers at the address the site was opened with.</summary>
         public SPWeb OpenWeb()
         {
@@ -153,6 +158,13 @@ namespace Microsoft.SharePoint
 
     public class SPUserToken
     {
+    }
+
+    public class SPException : Exception
+    {
+        public SPException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
     }
 
     public static class SPSecurity

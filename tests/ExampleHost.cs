@@ -60,11 +60,16 @@ public sealed class ExampleHost : IDisposable
         return client.GetAsync(Url + path).Result;
     }
 
-    /// <summary>Posts the form as a browser does: its values, those changed, the button pressed, and a file.</summary>
+    /// <summary>Posts the form as a browser does: its values (none for an empty drop-down), those changed, the button pressed, and a file.</summary>
     public Form Post(Form form, IDictionary<string, string> changes, string button, string fileField = null, string fileName = null, byte[] file = null)
     {
+        return Read(Send(form, changes, button, fileField, fileName, file));
+    }
+
+    public HttpResponseMessage Send(Form form, IDictionary<string, string> changes, string button, string fileField, string fileName, byte[] file)
+    {
         MultipartFormDataContent content = new MultipartFormDataContent();
-        foreach (KeyValuePair<string, string> field in form.Values.Concat(changes).GroupBy(f => f.Key).Select(g => g.Last()))
+        foreach (KeyValuePair<string, string> field in form.Values.Concat(changes).GroupBy(f => f.Key).Select(g => g.Last()).Where(f => f.Value != null))
         {
             content.Add(new StringContent(field.Value), field.Key);
         }
@@ -76,10 +81,10 @@ public sealed class ExampleHost : IDisposable
         {
             content.Add(new ByteArrayContent(file), fileField, fileName);
         }
-        return Read(client.PostAsync(form.Url, content).Result);
+        return client.PostAsync(form.Url, content).Result;
     }
 
-    private static Form Read(HttpResponseMessage response)
+    public static Form Read(HttpResponseMessage response)
     {
         string html = response.Content.ReadAsStringAsync().Result;
         Assert.True(response.IsSuccessStatusCode, html);

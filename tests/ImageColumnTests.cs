@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -42,12 +43,17 @@ public class ImageColumnTests : IClassFixture<ExampleHost>
         return host.Post(form, changes, "OK");
     }
 
-    /// <summary>Adds a News item with a picture in the column; gives the item form as it was then answered.</summary>
-    private Form Upload(string column, string title, string fileName, byte[] picture)
+    /// <summary>Adds a News item with a picture in the column; gives the item form's answer.</summary>
+    private HttpResponseMessage Send(string column, string title, string fileName, byte[] picture)
     {
         Form form = host.Get("/NewForm.aspx?List=News");
         string fileBox = Regex.Match(form.Html, "<h3>" + column + "</h3>.*?name=\"([^\"]*fileUpload)\"", RegexOptions.Singleline).Groups[1].Value;
-        return host.Post(form, new Dictionary<string, string> { { "TitleBox", title } }, "Save", fileBox, fileName, picture);
+        return host.Send(form, new Dictionary<string, string> { { "TitleBox", title } }, "Save", fileBox, fileName, picture);
+    }
+
+    private Form Upload(string column, string title, string fileName, byte[] picture)
+    {
+        return ExampleHost.Read(Send(column, title, fileName, picture));
     }
 
     /// <summary>The item's value, as the rotator shows it once the column is chosen in the tool pane.</summary>
@@ -77,12 +83,14 @@ public class ImageColumnTests : IClassFixture<ExampleHost>
     }
 
     [Fact]
-    public void RefusesAnotherFileType()
+    public void RefusesAnotherFileTypeAndSavesNoItemWhoseUploadFails()
     {
         SaveColumn("Scan", true, new Dictionary<string, string>());
         Form answer = Upload("Scan", "Diagram", "diagram.png", Picture(300, 200, ImageFormat.Png));
         Assert.Contains("Only picture files are allowed!", answer.Html);
         Assert.Equal(HttpStatusCode.NotFound, host.GetResponse("/Site%20Pictures/diagram_main.png").StatusCode);
+        Assert.Contains("The picture could not be uploaded", Send("Scan", "Broken", "broken.jpg", new byte[] { 1, 2, 3 }).Content.ReadAsStringAsync().Result);
+        Assert.Equal("", ValueOf("Scan", "Broken"));
     }
 
     [Fact]

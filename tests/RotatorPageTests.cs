@@ -61,7 +61,10 @@ public class RotatorPageTests : IClassFixture<ExampleHost>
         Assert.Equal(new[] { "Title", "Body", "Image URL" }, home.OptionsOf(home.Selects[2]));
         home = Apply(home, new Dictionary<string, string>());
         Assert.Contains("/Lists/Company Events/DispForm.aspx?ID=1\" >Summer picnic</a></h2>", home.Html);
+        Assert.Equal("Company Events", home.Values[home.Selects[0]]);
         Assert.Equal("Image URL", home.Values[home.Selects[4]]);
+        home = host.Post(home, new Dictionary<string, string> { { home.Selects[0], "News" }, { "__EVENTTARGET", home.Selects[0] } }, null);
+        Assert.Equal("News", home.Values[home.Selects[0]]);
     }
 
     [Fact]
@@ -73,6 +76,10 @@ public class RotatorPageTests : IClassFixture<ExampleHost>
         home = host.Post(home, new Dictionary<string, string> { { siteBox, host.Url + "/team" } }, search);
         Assert.Equal(new[] { "Team News" }, home.OptionsOf(home.Selects[0]));
         home = Apply(home, new Dictionary<string, string> { { siteBox, "" } });
+        Assert.Contains("Error: List 'Team News' does not exist at site with URL '" + host.Url + "'.", home.Html);
+        home = host.Post(home, new Dictionary<string, string> { { siteBox, host.Url + "/archive" } }, search);
+        Assert.Empty(home.OptionsOf(home.Selects[0]));
+        home = host.Post(home, new Dictionary<string, string>(), "Apply");
         Assert.Contains("Error: List 'Team News' does not exist at site with URL '" + host.Url + "'.", home.Html);
     }
 }

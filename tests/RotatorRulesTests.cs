@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Web;
 using System.Web.UI;
 using Microsoft.SharePoint;
 using Xunit;
@@ -41,7 +42,11 @@ public class RotatorRulesTests
         Rotator part = new Rotator { SiteURL = Site, Text = "News", ListViewFields = "All Items", TitleField = "Title", ThumbImageURLField = "Thumb" };
         settings(part);
         Assert.NotNull(News.Value);
+        // The page is made outside a request, and the rotator then runs in one on the site.
+        HttpContext.Current = null;
         new Page().Controls.Add(part);
+        HttpContext.Current = new HttpContext(new HttpRequest("", Site + "/", ""), new HttpResponse(TextWriter.Null));
+        SPContext.Current = new SPContext { Site = new SPSite(Site) };
         part.FindControl("none"); // creates the child controls, as a page's lifecycle does
         StringWriter html = new StringWriter();
         part.RenderControl(new HtmlTextWriter(html));

@@ -41,8 +41,12 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             // Throws if the selected web part is not an ExpertNewsRotator2.
             ExpertNewsRotator2 selectedWebPart = (ExpertNewsRotator2)base.ParentToolPane.SelectedWebPart;
-            // Each SelectedItem here is null when its drop-down is empty, for example a site with
-            // no announcements lists, and then this line throws.
+            // A site with no announcements lists leaves nothing to choose, so the web part keeps
+            // its settings.
+            if (this.ddlTypes.SelectedItem == null)
+            {
+                return;
+            }
             selectedWebPart.Text = this.ddlTypes.SelectedItem.Text;
             selectedWebPart.ListViewFields = this.ddlViews.SelectedItem.Text;
             // An empty site box falls back to the site collection URL rather than the current web.
@@ -69,9 +73,24 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             base.CreateChildControls();
             ExpertNewsRotator2 selectedWebPart = (ExpertNewsRotator2)base.ParentToolPane.SelectedWebPart;
-            // Reselects the saved columns by value; since the items are added as plain strings,
-            // value and text are the same decoded column name.
-            ListItem item = this.ddlTitleColumn.Items.FindByValue(selectedWebPart.TitleField);
+            // Reselects the saved list, view and columns by value; since the items are added as
+            // plain strings, value and text are the same name. The views and columns are refilled
+            // for the saved list and view before theirs are reselected.
+            ListItem item = this.ddlTypes.Items.FindByValue(selectedWebPart.Text);
+            if (item != null)
+            {
+                this.ddlTypes.ClearSelection();
+                item.Selected = true;
+                this.populateViews();
+            }
+            item = this.ddlViews.Items.FindByValue(selectedWebPart.ListViewFields);
+            if (item != null)
+            {
+                this.ddlViews.ClearSelection();
+                item.Selected = true;
+                this.populateColumns();
+            }
+            item = this.ddlTitleColumn.Items.FindByValue(selectedWebPart.TitleField);
             if (item != null)
             {
                 item.Selected = true;
@@ -110,8 +129,9 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            // PopulateSiteURL resets the site box to the current web on every load, so a URL typed
-            // before Search Site is replaced before the click handler reads it.
+            // PopulateSiteURL resets the site box to the current web on every load; on a postback
+            // the posted URL and the drop-downs' saved items load after this, so a searched site
+            // stays.
             this.PopulateSiteURL();
             this.PopulatePageTypes();
             // AutoPostBack on the list and view drop-downs makes each change post back, so the

@@ -62,9 +62,8 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             try
             {
                 base.CreateChildControls();
-                SPSite theSite = new SPSite(SiteURL);
-                SPWeb theWeb = theSite.OpenWeb();
-
+                using (SPSite theSite = new SPSite(SiteURL))
+                using (SPWeb theWeb = theSite.OpenWeb())
                 SPSecurity.RunWithElevatedPrivileges(delegate()
                 {
                     using (SPSite site = new SPSite(theWeb.Url))
@@ -123,6 +122,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                     herlTable.Rows.Add(row);
                     this.Controls.Add(herlTable);
                     if (lblError != null) this.Controls.Add(lblError);
+                    controlsAdded = true;
                 }
             }
 
@@ -173,11 +173,10 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             string rtn = "";
             lblError.Text += " -> GetMainContent()";
             
-            SPSite theSite = new SPSite(SiteURL);
-            SPWeb theWeb = theSite.OpenWeb();
-
-            SPUserToken systoken = theSite.SystemAccount.UserToken;
-            using (SPSite site = new SPSite(theWeb.Url, systoken))
+            SPUserToken usertoken = SPContext.Current.Site.UserToken;
+            using (SPSite theSite = new SPSite(SiteURL))
+            using (SPWeb theWeb = theSite.OpenWeb())
+            using (SPSite site = new SPSite(theWeb.Url, usertoken))
             {
                 using (SPWeb mysWeb = site.OpenWeb())
                 {
@@ -242,22 +241,22 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                                       
                                       if (currentItem[this.TitleField] != null)
                                       {
-                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >" + HttpUtility.HtmlEncode(currentItem[this.TitleField].ToString()) + "</a></h2>";
+                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >" + HttpUtility.HtmlEncode(currentItem[this.TitleField].ToString()) + "</a></h2>";
                                       }
                                       else
                                       {
-                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >No Title Text Found</a></h2>";
+                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >No Title Text Found</a></h2>";
                                       }
                                       
                                       myout += "<small>" + Convert.ToDateTime(currentItem["Created"].ToString()).ToString(theDateFormat) + "</small>";
                                       
                                       if (currentItem[this.BodyField] != null)
                                        {
-                                           myout += "<p>" + FirstWords(StripTagsCharArray(currentItem[this.BodyField].ToString()), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >read more</a></p></div></div></div>";
+                                           myout += "<p>" + FirstWords(StripTagsCharArray(currentItem[this.BodyField].ToString()), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >read more</a></p></div></div></div>";
                                        }
                                        else
                                        {
-                                           myout += "<p>" + FirstWords(StripTagsCharArray("No Body Text Found"), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >read more</a></p></div></div></div>";
+                                           myout += "<p>" + FirstWords(StripTagsCharArray("No Body Text Found"), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >read more</a></p></div></div></div>";
                                        }
                             }
                             counter++;
@@ -303,11 +302,10 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             lblError.Text += " -> GetSideNav()";
             string rtn = "<div class=\"image_thumb\"><ul>";            
-            SPSite theSite = new SPSite(SiteURL);
-            SPWeb theWeb = theSite.OpenWeb();
-
-            SPUserToken systoken = theSite.SystemAccount.UserToken;
-            using (SPSite site = new SPSite(theWeb.Url, systoken))
+            SPUserToken usertoken = SPContext.Current.Site.UserToken;
+            using (SPSite theSite = new SPSite(SiteURL))
+            using (SPWeb theWeb = theSite.OpenWeb())
+            using (SPSite site = new SPSite(theWeb.Url, usertoken))
             {
                 using (SPWeb mysWeb = site.OpenWeb())
                 {
@@ -401,22 +399,22 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                                       
                                       if (currentItem[this.TitleField] != null)
                                       {
-                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >" + HttpUtility.HtmlEncode(currentItem[this.TitleField].ToString()) + "</a></h2>";
+                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >" + HttpUtility.HtmlEncode(currentItem[this.TitleField].ToString()) + "</a></h2>";
                                       }
                                       else
                                       {
-                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >No List Title Found</a></h2>";
+                                          myout += "<div class=\"block\"><h2><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >No List Title Found</a></h2>";
                                       }
                                       
                                       myout += "<small>" + Convert.ToDateTime(currentItem["Created"].ToString()).ToString(theDateFormat) + "</small>";
                                       
                                       if (currentItem[this.BodyField] != null)
                                        {
-                                           myout += "<p>" + FirstWords(StripTagsCharArray(currentItem[this.BodyField].ToString()), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >read more</a></p></div></li>";
+                                           myout += "<p>" + FirstWords(StripTagsCharArray(currentItem[this.BodyField].ToString()), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >read more</a></p></div></li>";
                                        }
                                        else
                                        {
-                                           myout += "<p>" + FirstWords(StripTagsCharArray("No Body Text Found"), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/DispForm.aspx?ID=" + currentItem.ID + "\" >read more</a></p></div></li>";
+                                           myout += "<p>" + FirstWords(StripTagsCharArray("No Body Text Found"), Convert.ToInt32(this.NumWords)) + "... <br/><a href=\"" + mysWeb.Url + "/Lists/" + this.Text + "/" + this.URLtoNews + "?ID=" + currentItem.ID + "\" >read more</a></p></div></li>";
                                        }
                             }
                             counter++;
