@@ -17,15 +17,15 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
     public class ExpertNewsRotator2 : Microsoft.SharePoint.WebPartPages.WebPart
     {
         public enum PeriodEnum { One, Two, Three, Four, Five, Six, Seven, Eight, Nine, Ten };
-        PeriodEnum Period = DefaultPeriod;
-        private const PeriodEnum DefaultPeriod = PeriodEnum.Five;
+        PeriodEnum numEvents = DefaultNumEvents;
+        private const PeriodEnum DefaultNumEvents = PeriodEnum.Five;
 
         public enum AddInsEnum { HyperLink, ImageUploader };
-        AddInsEnum DE = DefaultAddInsEnum;
+        AddInsEnum columnType = DefaultAddInsEnum;
         private const AddInsEnum DefaultAddInsEnum = AddInsEnum.HyperLink;
 
         public enum TheDateFormat { DayMonthYear, MonthDayYear };
-        TheDateFormat DF = DefaultDateFormat;
+        TheDateFormat dateFormat = DefaultDateFormat;
         private const TheDateFormat DefaultDateFormat = TheDateFormat.MonthDayYear;
 
         private const string DefaultURL = "DispForm.aspx";
@@ -34,21 +34,21 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         private const string listText = "";
 
         private string text = defaultText;
-        private string urltocalendar = DefaultURL;
+        private string urlToNews = DefaultURL;
         private string titleField = "";        
         private string listViewFields = "";
         private string siteURLtext = "Your Site here";
-        private string startField = "Body";
-        private string endField = "Image URL";
+        private string bodyField = "Body";
+        private string imageURLField = "Image URL";
         private string ThumbImageField = "";
-        private string sTImageURL = "/_layouts/ExpertNewsRotator2/banner1_thumb.jpg";
-        private string sImageURL = "/_layouts/ExpertNewsRotator2/banner1.jpg";
+        private string sTImageURL = imgTURL;
+        private string sImageURL = imgURL;
         private const string imgTURL = "/_layouts/ExpertNewsRotator2/banner1_thumb.jpg";
         private const string imgURL = "/_layouts/ExpertNewsRotator2/banner1.jpg";
-        private string sYAxisTitle = yaxistit;
-        private string sTimeField = timer;
-        private const string timer = "/_layouts/ExpertNewsRotator2/style_smaller.css";
-        private const string yaxistit = "15";
+        private string numWords = DefaultNumWords;
+        private string cssURL = DefaultCSSURL;
+        private const string DefaultCSSURL = "/_layouts/ExpertNewsRotator2/style_smaller.css";
+        private const string DefaultNumWords = "15";
 
         private string _exceptions = "";
 
@@ -77,7 +77,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                                 lblError.Text += "Error:";
                                 lblError.Visible = true;
 
-                                HtmlTable herlTable = new HtmlTable();
+                                HtmlTable htmlTable = new HtmlTable();
                                 HtmlTableRow row = new HtmlTableRow();
                                 HtmlTableCell cell = new HtmlTableCell();
 
@@ -98,8 +98,8 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
 
                                 cell.InnerHtml = css + strMainContent + strSideNav + "</div></div>";
                                 row.Cells.Add(cell);
-                                herlTable.Rows.Add(row);
-                                this.Controls.Add(herlTable);
+                                htmlTable.Rows.Add(row);
+                                this.Controls.Add(htmlTable);
 
                                 controlsAdded = true;
                             }
@@ -110,7 +110,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             } catch (Exception ex)
             {
                 if (controlsAdded) { _exceptions += "CreateChildControls_Exception: " + ex.Message; }
-                HtmlTable herlTable = new HtmlTable();
+                HtmlTable htmlTable = new HtmlTable();
                 HtmlTableRow row = new HtmlTableRow();
                 HtmlTableCell cell = new HtmlTableCell();
 
@@ -119,8 +119,8 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
 
                     cell.InnerHtml = "Error: " + ex.Message;
                     row.Cells.Add(cell);
-                    herlTable.Rows.Add(row);
-                    this.Controls.Add(herlTable);
+                    htmlTable.Rows.Add(row);
+                    this.Controls.Add(htmlTable);
                     if (lblError != null) this.Controls.Add(lblError);
                     controlsAdded = true;
                 }
@@ -128,7 +128,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
 
             if (!controlsAdded)
             {
-                HtmlTable herlTable = new HtmlTable();
+                HtmlTable htmlTable = new HtmlTable();
                 HtmlTableRow row = new HtmlTableRow();
                 HtmlTableCell cell = new HtmlTableCell();
 
@@ -136,16 +136,16 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                 {
                     cell.InnerHtml = "Please choose a list of type Announcement: " + this.Text + " - Site:" + SiteURL;
                     row.Cells.Add(cell);
-                    herlTable.Rows.Add(row);
-                    this.Controls.Add(herlTable);
+                    htmlTable.Rows.Add(row);
+                    this.Controls.Add(htmlTable);
                     if (lblError != null) this.Controls.Add(lblError);
                 }
                 else
                 {
                     cell.InnerHtml = "Please setup your NewsRotator by clicking Modify Shared WebPart";
                     row.Cells.Add(cell);
-                    herlTable.Rows.Add(row);
-                    this.Controls.Add(herlTable);
+                    htmlTable.Rows.Add(row);
+                    this.Controls.Add(htmlTable);
                 }
             }
         }
@@ -207,11 +207,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
                                     
                                     if (currentItem[this.ImageURLField] != null)
                                 {
-                                    if (this.TheColumnType.ToString() != "HyperLink")
+                                    if (this.TheColumnType != AddInsEnum.HyperLink)
                                     {
                                         if (currentItem[this.ImageURLField].ToString().Trim() != String.Empty)
                                         {
-                                            strImage = currentItem[this.ImageURLField].ToString().ToString();
+                                            strImage = currentItem[this.ImageURLField].ToString();
                                         }
                                         else
                                         {
@@ -336,7 +336,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
 
                                     if (currentItem[this.ImageURLField] != null)
                                     {
-                                        if (this.TheColumnType.ToString() != "HyperLink")
+                                        if (this.TheColumnType != AddInsEnum.HyperLink)
                                         {
                                             if (currentItem[this.ImageURLField].ToString().Trim() != String.Empty)
                                             {
@@ -366,7 +366,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
 
                                     if (currentItem[this.ThumbImageURLField] != null)
                                     {
-                                        if (this.TheColumnType.ToString() != "HyperLink")
+                                        if (this.TheColumnType != AddInsEnum.HyperLink)
                                         {
                                             if (currentItem[this.ThumbImageURLField].ToString().Trim() != String.Empty)
                                             {
@@ -436,7 +436,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             CustomPropertyToolPart custom = new CustomPropertyToolPart();
             toolparts[0] = custom;
             toolparts[1] = wptp;
-            toolparts[2] = (ToolPart)new CustomToolPart();
+            toolparts[2] = new CustomToolPart();
 
             return toolparts;
         }
@@ -494,11 +494,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return startField;
+                return bodyField;
             }
             set
             {
-                startField = value;
+                bodyField = value;
             }
         }
 
@@ -511,11 +511,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return sTimeField;
+                return cssURL;
             }
             set
             {
-                sTimeField = value;
+                cssURL = value;
             }
         }
 
@@ -528,11 +528,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return DF;
+                return dateFormat;
             }
             set
             {
-                DF = value;
+                dateFormat = value;
             }
         }
         
@@ -575,11 +575,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return endField;
+                return imageURLField;
             }
             set
             {
-                endField = value;
+                imageURLField = value;
             }
         }
 
@@ -605,11 +605,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return Period;
+                return numEvents;
             }
             set
             {
-                Period = value;
+                numEvents = value;
             }
         }
 
@@ -622,11 +622,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return sYAxisTitle;
+                return numWords;
             }
             set
             {
-                sYAxisTitle = value;
+                numWords = value;
             }
         }
 
@@ -665,11 +665,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return DE;
+                return columnType;
             }
             set
             {
-                DE = value;
+                columnType = value;
             }
         }
 
@@ -707,11 +707,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         {
             get
             {
-                return urltocalendar;
+                return urlToNews;
             }
             set
             {
-                urltocalendar = value;
+                urlToNews = value;
             }
         }
         #endregion
