@@ -21,11 +21,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         private DropDownList ddlTitleColumn = new DropDownList();
         private DropDownList ddlTypes = new DropDownList();
         private DropDownList ddlViews = new DropDownList();
-        private Label lblEnd = new Label();
+        private Label lblImageURL = new Label();
         private Label lblList = new Label();
-        private Label lblOperator = new Label();
+        private Label lblTitle = new Label();
         private Label lblSite = new Label();
-        private Label lblStart = new Label();
+        private Label lblBody = new Label();
         private Label lblThumb = new Label();
         private Label lblViewFields = new Label();
         private TextBox oSiteURL = new TextBox();
@@ -66,7 +66,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
 
         protected void btnSearchSite_Click(object sender, EventArgs e)
         {
-            this.PopulatePageTypes();
+            this.PopulateLists();
         }
 
         protected override void CreateChildControls()
@@ -133,7 +133,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             // the posted URL and the drop-downs' saved items load after this, so a searched site
             // stays.
             this.PopulateSiteURL();
-            this.PopulatePageTypes();
+            this.PopulateLists();
             // AutoPostBack on the list and view drop-downs makes each change post back, so the
             // dependent drop-downs refill.
             this.ddlTypes.CausesValidation = true;
@@ -147,9 +147,9 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             this.lblSite.Text = "Site name:";
             this.lblList.Text = "List name:";
             this.lblViewFields.Text = "List View:";
-            this.lblOperator.Text = "News Title Column:";
-            this.lblStart.Text = "News Body Column:";
-            this.lblEnd.Text = "News Image URL Column:";
+            this.lblTitle.Text = "News Title Column:";
+            this.lblBody.Text = "News Body Column:";
+            this.lblImageURL.Text = "News Image URL Column:";
             this.lblThumb.Text = "News Thumb Image URL Column:";
             HtmlTable table = new HtmlTable();
             HtmlTableRow row = new HtmlTableRow();
@@ -183,21 +183,21 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             row3.Cells.Add(cell7);
             HtmlTableRow row4 = new HtmlTableRow();
             HtmlTableCell cell8 = new HtmlTableCell();
-            cell8.Controls.Add(this.lblOperator);
+            cell8.Controls.Add(this.lblTitle);
             HtmlTableCell cell9 = new HtmlTableCell();
             cell9.Controls.Add(this.ddlTitleColumn);
             row4.Cells.Add(cell8);
             row4.Cells.Add(cell9);
             HtmlTableRow row5 = new HtmlTableRow();
             cell8 = new HtmlTableCell();
-            cell8.Controls.Add(this.lblStart);
+            cell8.Controls.Add(this.lblBody);
             cell9 = new HtmlTableCell();
             cell9.Controls.Add(this.ddlBodyColumn);
             row5.Cells.Add(cell8);
             row5.Cells.Add(cell9);
             HtmlTableRow row6 = new HtmlTableRow();
             cell8 = new HtmlTableCell();
-            cell8.Controls.Add(this.lblEnd);
+            cell8.Controls.Add(this.lblImageURL);
             cell9 = new HtmlTableCell();
             cell9.Controls.Add(this.ddlImageURLColumn);
             row6.Cells.Add(cell8);
@@ -263,7 +263,7 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
         /// Lists only Announcements lists at the URL in the site box, then cascades to views and
         /// columns.
         /// </summary>
-        public void PopulatePageTypes()
+        public void PopulateLists()
         {
             this.ddlTypes.Items.Clear();
             // Opens the site with the current user's rights, unlike the image editor, so only
@@ -272,12 +272,11 @@ namespace ExpertNewsRotator2.ExpertNewsRotator2
             {
                 using (SPWeb web = site2.OpenWeb())
                 {
-                    SPListCollection lists = web.Lists;
-                    foreach (SPList list2 in lists)
+                    foreach (SPList list in web.Lists)
                     {
-                        if (list2.BaseTemplate == SPListTemplateType.Announcements)
+                        if (list.BaseTemplate == SPListTemplateType.Announcements)
                         {
-                            this.ddlTypes.Items.Add(list2.Title);
+                            this.ddlTypes.Items.Add(list.Title);
                         }
                     }
                 }
