@@ -3,7 +3,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
 
-using SPRFI = Microsoft.SharePoint;
 using Microsoft.SharePoint;
 using SPWC = Microsoft.SharePoint.WebControls;
 
@@ -35,7 +34,7 @@ namespace ExpertNewsRotator2
             string imgUrl;
 
             SPUserToken userToken = SPContext.Current.Site.UserToken;
-            DiableAttachments();
+            DisableAttachments();
             using (SPSite site = new SPSite(SPContext.Current.Web.Url))
             using (SPWeb web = site.OpenWeb())
             using (SPSite oSite = new SPSite(web.Url, userToken))
@@ -63,9 +62,9 @@ namespace ExpertNewsRotator2
                         content = ImageResize(content_main, 100); //Resize the Image
                         }
 
-                    SPFile fileadd = oList.RootFolder.Files.Add(fileNameWoExtension + "_main" + fileExtension, content_main,true);
+                    oList.RootFolder.Files.Add(fileNameWoExtension + "_main" + fileExtension, content_main,true);
 
-                    SPFile f = oList.RootFolder.Files.Add(fileNameWoExtension + "_thumb_" + field.PAWidth + fileExtension, content, true); //Create File Version = thumb
+                    oList.RootFolder.Files.Add(fileNameWoExtension + "_thumb_" + field.PAWidth + fileExtension, content, true); //Create File Version = thumb
 
                     thumbnailurl = thumbnailurl.Replace("Forms", "").Replace(" ", "%20");
                     imgUrl = thumbnailurl + fileNameWoExtension + "_thumb_" + field.PAWidth + fileExtension; //Concat URL
@@ -123,7 +122,7 @@ namespace ExpertNewsRotator2
             
             }
            
-        public void DiableAttachments()
+        public void DisableAttachments()
             {
             base.List.EnableAttachments = false;
 
@@ -137,24 +136,24 @@ namespace ExpertNewsRotator2
             if (image.Height > image.Width) //Logics for Resizing Image
                 {
                 oHeight = targetSize;
-                oWidth = (int)(image.Width * ((float)targetSize / (float)image.Height));
+                oWidth = (int)(image.Width * ((float)targetSize / image.Height));
                 }
             else {
                 oWidth = targetSize;
-                oHeight = (int)(image.Height * ((float)targetSize / (float)image.Width));
+                oHeight = (int)(image.Height * ((float)targetSize / image.Width));
                 }
-            System.Drawing.Image originialImage = System.Drawing.Image.FromStream(new MemoryStream(byteArray));
+            System.Drawing.Image originalImage = System.Drawing.Image.FromStream(new MemoryStream(byteArray));
             Bitmap oBitmap = new Bitmap(oWidth, oHeight, PixelFormat.Format24bppRgb);
             oBitmap.SetResolution(72, 72);
             Graphics oGraphic = Graphics.FromImage(oBitmap);
             oGraphic.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             oGraphic.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             oGraphic.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
-            oGraphic.DrawImage(originialImage, new Rectangle(0, 0, oWidth, oHeight), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
+            oGraphic.DrawImage(originalImage, new Rectangle(0, 0, oWidth, oHeight), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
             MemoryStream m = new System.IO.MemoryStream();
             oBitmap.Save(m, image.RawFormat);
             image.Dispose();
-            originialImage.Dispose();
+            originalImage.Dispose();
             oBitmap.Dispose();
             oGraphic.Dispose();
             return m.ToArray();
@@ -189,10 +188,10 @@ namespace ExpertNewsRotator2
 
             }
 
-        public string Url(SPList typeToTarget)
+        public string Url(SPList list)
             {
-            string fullPath = typeToTarget.DefaultViewUrl; //Get Path of where the File Resides
-            if (typeToTarget is SPDocumentLibrary)
+            string fullPath = list.DefaultViewUrl; //Get Path of where the File Resides
+            if (list is SPDocumentLibrary)
                 {
                 //Cut off the Forms section
                 int formsLocation = fullPath.IndexOf("Forms") + 6;
