@@ -30,7 +30,7 @@ namespace ExpertNewsRotator2
             // Only the first load fills the controls, so a postback keeps what the user typed.
             if (!Page.IsPostBack)
             {
-                PopulatePageTypes();
+                PopulateLibraries();
                 
                 if (field != null)
                 {
@@ -63,7 +63,7 @@ namespace ExpertNewsRotator2
             fld.PAWidth = txtWidth.Text;
         }
         
-        public void PopulatePageTypes()
+        public void PopulateLibraries()
         {
             DdlLookupFieldTargetList.Items.Clear();
 
@@ -74,14 +74,13 @@ namespace ExpertNewsRotator2
             {
                 using (SPWeb oWebsite = elevatedSite.OpenWeb())
                 {
-                    SPListCollection lists = oWebsite.Lists;
-                    foreach (SPList allLists in lists)
+                    foreach (SPList list in oWebsite.Lists)
                     {
                         // Only picture and document libraries can be chosen as the image target;
                         // each item's value is the list title.
-                        if (allLists.BaseTemplate == SPListTemplateType.PictureLibrary || allLists.BaseTemplate == SPListTemplateType.DocumentLibrary)
+                        if (list.BaseTemplate == SPListTemplateType.PictureLibrary || list.BaseTemplate == SPListTemplateType.DocumentLibrary)
                         {
-                            DdlLookupFieldTargetList.Items.Add(allLists.Title);
+                            DdlLookupFieldTargetList.Items.Add(list.Title);
                         }
                     }
                 }
